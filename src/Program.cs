@@ -113,7 +113,7 @@ namespace GenshinImpactMonitor
 
         private static bool EnsureSupportedWindowsVersion()
         {
-            if (OperatingSystem.IsWindowsVersionAtLeast(10, 0, MinSupportedWindowsBuild))
+            if (!OperatingSystem.IsWindows() || OperatingSystem.IsWindowsVersionAtLeast(10, 0, MinSupportedWindowsBuild))
             {
                 return true;
             }

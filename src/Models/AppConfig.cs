@@ -295,8 +295,9 @@ public sealed class AppConfig
     {
         get
         {
-            // ProcessPath can be null, in which case the base directory is used.
-            var processPath = Environment.ProcessPath;
+            // ProcessPath can be null, in which case the base directory is used. Under Mono it
+            // names the runtime, so the assembly's own path is taken there.
+            var processPath = Type.GetType("Mono.Runtime") is null ? Environment.ProcessPath : typeof(AppConfig).Assembly.Location;
             if (!string.IsNullOrWhiteSpace(processPath))
             {
                 var dir = Path.GetDirectoryName(processPath);

@@ -126,7 +126,7 @@ public sealed partial class DashboardForm : Form
   protected override void OnDeactivate(EventArgs e)
   {
     base.OnDeactivate(e);
-    LastDeactivatedTick = Environment.TickCount64;
+    LastDeactivatedTick = Environment.TickCount;
     // The deactivation time is recorded even when the form stays open. The form is not hidden
     // while a character selection is in progress.
     if (_getConfig().HideDashboardOnDeactivate && Visible && !_isSelectingCharacter) Hide();

@@ -540,7 +540,7 @@ public sealed partial class DashboardForm : Form
         if (e.Y <= 96)
         {
             ReleaseCapture();
-            SendMessage(Handle, 161, 2, IntPtr.Zero);
+            SendMessage(Handle, 161, (IntPtr)2, IntPtr.Zero);
         }
     }
 

@@ -95,7 +95,7 @@ namespace GenshinImpactMonitor.UI
         private string? _checkInRewardIconUrl = null;
         private string? _checkInError;
         /// <summary>
-        /// Milliseconds from Environment.TickCount64, written when the dashboard deactivates and
+        /// Milliseconds from Environment.TickCount, written when the dashboard deactivates and
         /// read by ToggleDashboard.
         /// </summary>
         private long _lastDashboardDeactivatedTick;
@@ -509,7 +509,7 @@ namespace GenshinImpactMonitor.UI
 
             _dashboard.Deactivate += (_, _) =>
             {
-                _lastDashboardDeactivatedTick = Environment.TickCount64;
+                _lastDashboardDeactivatedTick = Environment.TickCount;
             };
 
             _dashboard.VisibleChanged += (_, _) =>
@@ -2422,7 +2422,7 @@ namespace GenshinImpactMonitor.UI
                 // is the click that deactivated it; if that deactivation hid the dashboard, the
                 // same click does not reopen it.
                 if (_config.HideDashboardOnDeactivate
-                    && Environment.TickCount64 - _lastDashboardDeactivatedTick < 250L)
+                    && Environment.TickCount - _lastDashboardDeactivatedTick < 250L)
                 {
                     return;
                 }
