@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using GenshinImpactMonitor.Models;
 using GenshinImpactMonitor.Services;
+using GenshinImpactMonitor.Infrastructure;
 using Microsoft.Win32;
 using Microsoft.Toolkit.Uwp.Notifications;
 

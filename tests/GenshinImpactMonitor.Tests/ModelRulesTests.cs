@@ -1,3 +1,4 @@
+using GenshinImpactMonitor.Infrastructure;
 using GenshinImpactMonitor.Models;
 using GenshinImpactMonitor.Services;
 using Xunit;
@@ -54,5 +55,14 @@ public class ModelRulesTests
         {
             L.Apply("en");
         }
+    }
+
+    [Fact]
+    public void ResinEstimateClimbsOneUnitPerEightMinutesAndStopsAtTheCap()
+    {
+        var now = DateTime.UtcNow;
+        Assert.Equal(190, ResinCalculator.EstimateValue(100, 200, now.AddSeconds(10 * 480 - 5), 480));
+        Assert.Equal(200, ResinCalculator.EstimateValue(100, 200, now.AddSeconds(-1), 480));
+        Assert.Equal(205, ResinCalculator.EstimateValue(205, 200, now.AddHours(1), 480));
     }
 }
