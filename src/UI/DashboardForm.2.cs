@@ -464,7 +464,7 @@ public sealed partial class DashboardForm : Form
     g.DrawString(text, f, tb, rect, _sfCenterEllipsis);
   }
 
-  void DrawEnemyMiniIcon(Graphics g, Rectangle rect, string? iconUrl, bool darkIconBackdrop = false)
+  void DrawEnemyMiniIcon(Graphics g, Rectangle rect, string? iconUrl = null, bool darkIconBackdrop = false)
   {
     Color fillTop = darkIconBackdrop
       ? (Theme.IsDark ? Theme.BgInput : Color.FromArgb(46, 52, 66))

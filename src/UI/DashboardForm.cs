@@ -402,7 +402,7 @@ namespace GenshinImpactMonitor.UI
                         {
                             int chamberH = MeasureAbyssChamberCardHeight(chamber);
                             Rectangle chamberRect = new Rectangle(16, contentY, Width - 32, chamberH);
-                            DrawCard(g, chamberRect, accentLeftBorder: floorAccent);
+                            DrawCard(g, chamberRect, border: floorAccent);
                             DrawAbyssChamberCard(g, chamberRect, floor.FloorIndex, chamber);
                             contentY += chamberH + 6;
                         }
