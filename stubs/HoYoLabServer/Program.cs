@@ -62,51 +62,56 @@ sealed class StandIn(string accountPath)
     {
         var request = context.Request;
         var response = context.Response;
-        var path = request.Url!.AbsolutePath;
-        var note = "";
+        int status;
+        string contentType = "", note = "";
+        var bytes = Array.Empty<byte>();
         try
         {
-            ReloadIfChanged();
-            var body = ReadBody(request);
-            var (method, login) = RouteOf(path);
-            if (method is null)
-            {
-                response.StatusCode = 404;
-            }
-            else if (method != "*" && method != request.HttpMethod)
-            {
-                response.StatusCode = 405;
-            }
-            else if (method == "*")
-            {
-                Write(response, "image/png", PlaceholderPng);
-            }
-            else if (path == "/")
-            {
-                var cookies = (JsonObject)_account["cookies"]!;
-                foreach (var (name, value) in cookies)
-                    response.AppendHeader("Set-Cookie", $"{name}={value}; Path=/");
-                Write(response, "text/html; charset=utf-8", Encoding.UTF8.GetBytes(
-                    "<!DOCTYPE html><html><head><title>HoYoLAB</title></head><body>" +
-                    $"<p>HoYoLAB stand-in: signed in as account {WebUtility.HtmlEncode(Cookie("ltuid_v2"))}.</p></body></html>"));
-            }
-            else
-            {
-                var answer = login && !HasLogin(request)
-                    ? Answer(-100, "Please login")
-                    : Api(path, request.QueryString, body);
-                note = $" retcode {answer["retcode"]}";
-                Write(response, "application/json; charset=utf-8", Encoding.UTF8.GetBytes(answer.ToJsonString(JsonOptions)));
-            }
+            (status, contentType, bytes, note) = Reply(request, response);
         }
         catch (Exception ex)
         {
-            response.StatusCode = 500;
-            note = " " + ex.Message;
+            (status, note) = (500, " " + ex.Message);
         }
 
-        Console.WriteLine($"{DateTime.Now:HH:mm:ss} {request.HttpMethod} {request.Url.PathAndQuery} -> {response.StatusCode}{note}");
-        response.Close();
+        Console.WriteLine($"{DateTime.Now:HH:mm:ss} {request.HttpMethod} {request.Url!.PathAndQuery} -> {status}{note}");
+        try
+        {
+            response.StatusCode = status;
+            response.ContentType = contentType;
+            response.ContentLength64 = bytes.Length;
+            response.OutputStream.Write(bytes);
+            response.Close();
+        }
+        catch (Exception ex) when (ex is HttpListenerException or IOException or ObjectDisposedException)
+        {
+            // The client went away before the answer was sent.
+        }
+    }
+
+    /// <summary>The status, content type, body and log note of the answer to one request.</summary>
+    private (int Status, string ContentType, byte[] Body, string Note) Reply(HttpListenerRequest request, HttpListenerResponse response)
+    {
+        ReloadIfChanged();
+        var path = request.Url!.AbsolutePath;
+        var (method, login) = RouteOf(path);
+        if (method is null) return (404, "", [], "");
+        if (method != "*" && method != request.HttpMethod) return (405, "", [], "");
+        if (method == "*") return (200, "image/png", PlaceholderPng, "");
+
+        if (path == "/")
+        {
+            foreach (var (name, value) in (JsonObject)_account["cookies"]!)
+                response.AppendHeader("Set-Cookie", $"{name}={value}; Path=/");
+            return (200, "text/html; charset=utf-8", Encoding.UTF8.GetBytes(
+                "<!DOCTYPE html><html><head><title>HoYoLAB</title></head><body>" +
+                $"<p>HoYoLAB stand-in: signed in as account {WebUtility.HtmlEncode(Cookie("ltuid_v2"))}.</p></body></html>"), "");
+        }
+
+        var answer = login && !HasLogin(request)
+            ? Answer(-100, "Please login")
+            : Api(path, request.QueryString, ReadBody(request));
+        return (200, "application/json; charset=utf-8", Encoding.UTF8.GetBytes(answer.ToJsonString(JsonOptions)), $" retcode {answer["retcode"]}");
     }
 
     /// <summary>
@@ -263,13 +268,6 @@ sealed class StandIn(string accountPath)
         var text = reader.ReadToEnd();
         try { return JsonNode.Parse(text) as JsonObject; }
         catch (JsonException) { return null; }
-    }
-
-    private static void Write(HttpListenerResponse response, string contentType, byte[] bytes)
-    {
-        response.ContentType = contentType;
-        response.ContentLength64 = bytes.Length;
-        response.OutputStream.Write(bytes);
     }
 
     /// <summary>HoYoLAB's answer envelope.</summary>
