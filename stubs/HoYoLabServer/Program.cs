@@ -115,9 +115,9 @@ sealed class StandIn(string accountPath)
     }
 
     /// <summary>
-    /// The method a path takes ("*" for any, only images; null for an unknown path) and whether it needs the
-    /// login cookies: the sign-in page, images, news and search, and the check-in rewards list are
-    /// public, as on HoYoLAB.
+    /// The method a path takes ("*" for any, images only; null for an unknown path) and whether it
+    /// needs the login cookies: the sign-in page, images, news and search, and the check-in rewards
+    /// list are public, as on HoYoLAB.
     /// </summary>
     private static (string? Method, bool Login) RouteOf(string path)
     {
