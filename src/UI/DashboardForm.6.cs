@@ -91,7 +91,7 @@ namespace GenshinImpactMonitor.UI
             var cardHomeStats = new Rectangle(26 + innerWidth, yOffset, innerWidth, 100);
             
             bool needsKatheryne = status.NeedsKatheryneVisit;
-            DrawCard(g, cardDailyStats, accentColor: needsKatheryne ? Theme.AccentGold : null);
+            DrawCard(g, cardDailyStats, border: needsKatheryne ? Theme.AccentGold : null);
             
             // Using >= means a finished count above the total still counts as done. The label
             // order below is: unclaimed reward plus Katheryne, then Katheryne alone, then the
@@ -190,7 +190,7 @@ namespace GenshinImpactMonitor.UI
                 var cardArchon = new Rectangle(16, yOffset, Width - 32, archonCardHeight);
                 bool archonAllCompleted = archonQuests.Count == 0;
                 bool archonOpen = archonQuests.Any(q => q.IsOpen);
-                DrawCard(g, cardArchon, accentColor: archonAllCompleted
+                DrawCard(g, cardArchon, border: archonAllCompleted
                     ? Color.FromArgb(110, Theme.AccentGreen)
                     : archonOpen
                         ? Color.FromArgb(120, Theme.AccentCyan)
@@ -278,7 +278,7 @@ namespace GenshinImpactMonitor.UI
                 bool tttHighlight = status.TemperThyselfRewardAvailable
                     || (!status.TemperThyselfTodayCompleted && !status.TemperThyselfCycleCompleted
                         && status.TemperThyselfWeekDaysCompleted < status.TemperThyselfWeekDaysRequired);
-                DrawCard(g, cardTtt, accentColor: status.TemperThyselfRewardAvailable
+                DrawCard(g, cardTtt, border: status.TemperThyselfRewardAvailable
                     ? Theme.AccentGold
                     : (status.TemperThyselfTodayCompleted || status.TemperThyselfCycleCompleted
                         ? Color.FromArgb(110, Theme.AccentGreen)

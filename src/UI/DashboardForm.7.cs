@@ -334,7 +334,7 @@ public sealed partial class DashboardForm : Form
             (hardDisplay, L.StatStygianOnslaught + " ▸",
                 displayDifficulty >= 5 ? Theme.AccentGold : displayDifficulty >= 3 ? Theme.AccentCyan : Theme.TextPrimary, null)
         ],
-            hoveredIndex: hoveredCellIndex);
+            highlightedIndex: hoveredCellIndex);
         // The cell rects come from this paint and are what HandleStatisticsMouseDown tests, in the
         // same order as the row.
         if (cells.Length > 0)

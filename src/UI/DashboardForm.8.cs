@@ -367,7 +367,7 @@ public sealed partial class DashboardForm
 
                 // Only the selected card gets a border: gold when it earned a medal, cyan
                 // otherwise.
-                DrawCard(g, cardRect, borderColor: isSel ? (round.IsGetMedal ? Theme.AccentGold : Theme.AccentCyan) : null);
+                DrawCard(g, cardRect, border: isSel ? (round.IsGetMedal ? Theme.AccentGold : Theme.AccentCyan) : null);
                 DrawFullTheaterActCard(g, cardRect, season, round, i, runningArcanaIndex);
                 curY += cardH + 8;
             }
