@@ -113,6 +113,15 @@ public sealed partial class HoYoLabApiClient
         return request;
     }
 
+    /// <summary>A signed-in POST of the role's record with the body {"role_id", "server"}.</summary>
+    private static HttpRequestMessage CreateAuthorizedRolePostRequest(string url, string cookie, string uid, string server)
+    {
+        var request = CreateAuthorizedRequest(HttpMethod.Post, url, cookie, RecordAppVersion);
+        var body = JsonSerializer.Serialize(new Dictionary<string, string> { ["role_id"] = uid, ["server"] = server });
+        request.Content = new StringContent(body, Encoding.UTF8, "application/json");
+        return request;
+    }
+
     /// <summary>A request to HoYoLAB's community (news) API, which takes no cookie.</summary>
     private static HttpRequestMessage CreateHoYoLabCommunityGetRequest(string url, string apiLangCode)
     {

@@ -1,6 +1,4 @@
 using System.Net;
-using System.Net.Http;
-using System.Text;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using GenshinImpactMonitor.Models;
@@ -23,13 +21,7 @@ public sealed partial class HoYoLabApiClient
             var apiLangCode = L.ApiLangCode;
             var cleanCookie = CleanCookie(cookie);
             var url = $"{GlobalBattleChronicleBaseUrl}/act_calendar";
-            var body = JsonSerializer.Serialize(new Dictionary<string, string> { ["role_id"] = role.Uid, ["server"] = role.Region });
-            var calendarTask = SendWithRetryAsync(() =>
-            {
-                var request = CreateAuthorizedRequest(HttpMethod.Post, url, cleanCookie, RecordAppVersion);
-                request.Content = new StringContent(body, Encoding.UTF8, "application/json");
-                return request;
-            });
+            var calendarTask = SendWithRetryAsync(() => CreateAuthorizedRolePostRequest(url, cleanCookie, role.Uid, role.Region));
             // Notices carry the wish announcements and events the event announcements.
             var noticesTask = FetchHoYoLabNewsPageAsync(1, apiLangCode);
             var eventsTask = FetchHoYoLabNewsPageAsync(2, apiLangCode);

@@ -1,5 +1,3 @@
-using System.Net.Http;
-using System.Text;
 using System.Text.Json;
 using GenshinImpactMonitor.Models;
 
@@ -193,13 +191,7 @@ public sealed partial class HoYoLabApiClient
         try
         {
             var url = $"{GlobalBattleChronicleBaseUrl}/character/list";
-            var body = JsonSerializer.Serialize(new Dictionary<string, string> { ["role_id"] = uid, ["server"] = server });
-            var content = await SendWithRetryAsync(() =>
-            {
-                var request = CreateAuthorizedRequest(HttpMethod.Post, url, cleanCookie, RecordAppVersion);
-                request.Content = new StringContent(body, Encoding.UTF8, "application/json");
-                return request;
-            }, 1);
+            var content = await SendWithRetryAsync(() => CreateAuthorizedRolePostRequest(url, cleanCookie, uid, server), 1);
             using var doc = JsonDocument.Parse(content);
             if (ReadRetcode(doc.RootElement) != 0
                 || !TryGetObjectProperty(doc.RootElement, doc.RootElement, "data", out var data)
