@@ -18,6 +18,8 @@ public sealed class LoopbackSite : IDisposable
     private readonly HttpListener _listener = new();
     private readonly Func<HttpListenerRequest, string, (int Status, string Body)> _respond;
     public List<string> Requests { get; } = new();
+    /// <summary>Headers added to every answer, e.g. ("Set-Cookie", "a=1; Path=/").</summary>
+    public List<(string Name, string Value)> Headers { get; } = new();
     public string BaseUrl { get; }
 
     public LoopbackSite(Func<HttpListenerRequest, string, (int Status, string Body)> respond)
@@ -58,6 +60,7 @@ public sealed class LoopbackSite : IDisposable
             var bytes = Encoding.UTF8.GetBytes(text);
             context.Response.StatusCode = status;
             context.Response.ContentType = "application/json; charset=utf-8";
+            foreach (var (name, value) in Headers) context.Response.AppendHeader(name, value);
             context.Response.ContentLength64 = bytes.Length;
             await context.Response.OutputStream.WriteAsync(bytes, 0, bytes.Length);
             context.Response.Close();
