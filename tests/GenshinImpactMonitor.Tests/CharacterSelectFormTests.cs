@@ -14,7 +14,7 @@ public class CharacterSelectFormTests
     private static Button ButtonNamed(Form form, string text) => form.Controls.OfType<Button>().Single(b => b.Text == text);
 
     [Fact]
-    public void ConfirmGivesTheUidOfTheRoleChosenFromTheRefreshedList()
+    public void ConfirmGivesTheUidOfTheRoleChosenFromTheRefreshedList() => UiThread.Run(() =>
     {
         var config = new AppConfig { Uid = Europe.Uid, Roles = [Europe] };
         using var form = new CharacterSelectForm(config, () => Task.FromResult(new List<GameRole> { Asia, Europe }));
@@ -35,10 +35,10 @@ public class CharacterSelectFormTests
         Assert.Equal(Europe.Uid, keptSelection);
         Assert.Equal(Asia.Uid, form.SelectedUid);
         Assert.True(form.HasRoles);
-    }
+    });
 
     [Fact]
-    public void SwitchAccountClosesWithoutAChoice()
+    public void SwitchAccountClosesWithoutAChoice() => UiThread.Run(() =>
     {
         var config = new AppConfig { Uid = Asia.Uid, Roles = [Europe, Asia] };
         using var form = new CharacterSelectForm(config, () => Task.FromResult(new List<GameRole>()));
@@ -47,5 +47,5 @@ public class CharacterSelectFormTests
         Assert.NotEqual(DialogResult.OK, form.ShowDialog());
         Assert.True(form.SwitchAccountRequested);
         Assert.Equal("", form.SelectedUid);
-    }
+    });
 }

@@ -6,7 +6,7 @@ namespace GenshinImpactMonitor.Tests;
 public class LoginFormTests
 {
     [Fact]
-    public void SignInCapturesTheLoginCookiesTheSiteSets()
+    public void SignInCapturesTheLoginCookiesTheSiteSets() => UiThread.Run(() =>
     {
         using var site = new LoopbackSite((_, _) => (200, "<html>HoYoLAB</html>"));
         site.Headers.Add(("Set-Cookie", "ltoken_v2=v2_token; Path=/"));
@@ -19,5 +19,5 @@ public class LoginFormTests
         Assert.Equal(DialogResult.OK, form.ShowDialog());
         Assert.Equal("ltoken_v2=v2_token; ltuid_v2=236015109", form.CapturedCookie);
         Assert.Contains("GET /", site.Requests);
-    }
+    });
 }
