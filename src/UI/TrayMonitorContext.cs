@@ -2446,9 +2446,9 @@ namespace GenshinImpactMonitor.UI
             else
             {
                 // With hide-on-deactivate, a visible dashboard that is not in front is brought
-                // forward instead of being hidden.
-                var dashboardHasFocus = GetForegroundWindow() == _dashboard.Handle
-                    || Form.ActiveForm == _dashboard;
+                // forward instead of being hidden. Where user32 is missing, ActiveForm alone decides.
+                var dashboardHasFocus = Form.ActiveForm == _dashboard;
+                try { dashboardHasFocus |= GetForegroundWindow() == _dashboard.Handle; } catch { }
                 if (dashboardHasFocus)
                 {
                     _dashboard.Hide();
