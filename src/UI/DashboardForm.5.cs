@@ -717,10 +717,12 @@ public sealed partial class DashboardForm : Form
         {
             _isSelectingCharacter = false;
             // The form can be disposed while the role switch is awaited. In that case TopMost is
-            // not restored.
+            // not restored. The focus is taken back, as Mono gives it to no window when the dialog
+            // closes, and the mouse wheel goes to the focused one.
             if (!IsDisposed)
             {
                 TopMost = wasTopMost;
+                Focus();
             }
         }
     }
