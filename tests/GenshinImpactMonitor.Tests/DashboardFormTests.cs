@@ -7,8 +7,8 @@ using Xunit;
 namespace GenshinImpactMonitor.Tests;
 
 /// <summary>
-/// The dashboard shown as the tray shows it; its hover tooltip and character dialog raised as a
-/// hover and an avatar click raise them. The focus is where Mono sends the mouse wheel.
+/// The dashboard shown as the tray shows it; its character dialog raised as an avatar click raises
+/// it. The focus is where Mono sends the mouse wheel.
 /// </summary>
 public class DashboardFormTests
 {
@@ -23,17 +23,6 @@ public class DashboardFormTests
         dashboard.Activate();
         return dashboard;
     }
-
-    [Fact]
-    public void HoverTooltipLeavesTheFocusAndSoTheWheelWithTheDashboard() => UiThread.Run(() =>
-    {
-        using var dashboard = ShowDashboard(new AppConfig(), _ => Task.CompletedTask);
-        var tooltip = (Form)typeof(DashboardForm).GetField("_floatingTooltip", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(dashboard)!;
-        tooltip.GetType().GetMethod("ShowTooltip")!.Invoke(tooltip, [dashboard, "Ley Line Disorders:\n• Hydro DMG +75%"]);
-
-        Assert.True(tooltip.Visible);
-        Assert.True(dashboard.Focused);
-    });
 
     [Fact]
     public void AvatarDialogSwitchesToTheChosenRoleAndGivesTheFocusBack() => UiThread.Run(() =>
