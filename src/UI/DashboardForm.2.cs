@@ -181,7 +181,8 @@ public sealed partial class DashboardForm : Form
     Func<int>? getCheckInMissedDays = null,
     Func<bool>? canMakeUpCheckIn = null,
     Func<string>? getCheckInTooltip = null,
-    Func<EventCalendarSummary>? getEventCalendar = null)
+    Func<EventCalendarSummary>? getEventCalendar = null,
+    Action? onSwitchAccountRequested = null)
   {
     _onRefreshRequested = onRefreshRequested;
     _onSettingsRequested = onSettingsRequested;
@@ -202,6 +203,7 @@ public sealed partial class DashboardForm : Form
     _getCheckInMissedDays = getCheckInMissedDays;
     _canMakeUpCheckIn = canMakeUpCheckIn;
     _getCheckInTooltip = getCheckInTooltip;
+    _onSwitchAccountRequested = onSwitchAccountRequested;
     // Created once so that every avatar request reuses the same callback instead of a new delegate
     // per paint.
     _safeInvalidateCallback = RequestSafeInvalidate;

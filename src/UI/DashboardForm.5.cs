@@ -701,9 +701,11 @@ public sealed partial class DashboardForm : Form
         {
             using var dialog = new CharacterSelectForm(currentConfig, _onDiscoverRolesRequested);
             dialog.TopMost = wasTopMost;
-            // Cancelling or returning a blank UID leaves the current role unchanged.
+            // Cancelling or returning a blank UID leaves the current role unchanged. Switch account
+            // hands over to the host's sign-out and sign-in flow.
             if (dialog.ShowDialog(this) != DialogResult.OK || string.IsNullOrWhiteSpace(dialog.SelectedUid))
             {
+                if (dialog.SwitchAccountRequested) _onSwitchAccountRequested?.Invoke();
                 return;
             }
 

@@ -49,6 +49,7 @@ namespace GenshinImpactMonitor.UI
         private readonly Func<int> _getCheckInMissedDays;
         private readonly Func<bool> _canMakeUpCheckIn;
         private readonly Func<string?> _getCheckInTooltip;
+        private readonly Action? _onSwitchAccountRequested;
         private readonly System.Windows.Forms.Timer _liveCountdownTimer;
         private readonly System.Windows.Forms.Timer _copyFeedbackTimer;
         private readonly Icon _ownedIcon;

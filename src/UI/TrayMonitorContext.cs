@@ -422,11 +422,7 @@ namespace GenshinImpactMonitor.UI
                 // login flow.
                 if ((dialog.SwitchAccountRequested || !dialog.HasRoles) && !_isExiting)
                 {
-                    ClearAccountSession();
-                    _pendingClearSession = true;
-                    _dashboard.Hide();
-                    UpdateUiTimerInterval();
-                    ShowWelcomeLoginWindow(clearSessionOnNextLogin: true);
+                    SwitchAccount();
                 }
             }
             finally
@@ -436,6 +432,17 @@ namespace GenshinImpactMonitor.UI
                     _dashboard.TopMost = dashboardTopMost;
                 }
             }
+        }
+
+        /// <summary>Signs out and shows the welcome window, where another account signs in.</summary>
+        private void SwitchAccount()
+        {
+            if (_isExiting) return;
+            ClearAccountSession();
+            _pendingClearSession = true;
+            _dashboard.Hide();
+            UpdateUiTimerInterval();
+            ShowWelcomeLoginWindow(clearSessionOnNextLogin: true);
         }
 
         /// <summary>
@@ -506,7 +513,8 @@ namespace GenshinImpactMonitor.UI
                 () => _checkInMissedDays,
                 () => _checkInCanMakeUp,
                 BuildCheckInTooltip,
-                () => _lastEventCalendar);
+                () => _lastEventCalendar,
+                SwitchAccount);
 
             _dashboard.Deactivate += (_, _) =>
             {
