@@ -617,8 +617,9 @@ public sealed partial class DashboardForm : Form
     private void SyncHoverTooltipAt(Point pt)
     {
         var hoveredText = "";
-        // Outside the client area no zone matches, so the tooltip hides.
-        if (ClientRectangle.Contains(pt))
+        // Outside the client area, or while hidden (Mono still hands the hidden form a queued mouse
+        // move), no zone matches, so the tooltip hides.
+        if (Visible && ClientRectangle.Contains(pt))
         {
             foreach (var (zone, text) in _activeHoverTooltips)
             {
