@@ -89,7 +89,8 @@ public sealed class AppConfig
 
     /// <summary>
     /// Reads the file beside the exe, or else the newest copy under the temp extraction folder. Any
-    /// read or parse error falls through to defaults, which are then saved over ConfigPath.
+    /// read or parse error falls through to defaults, which are saved only when ConfigPath does not
+    /// exist, so a file that failed to load is not overwritten.
     /// </summary>
     public static AppConfig Load()
     {
@@ -126,10 +127,10 @@ public sealed class AppConfig
         }
 
         // The flag is written as false here. Because the key is then present, later loads leave it
-        // unchanged.
+        // unchanged. A config.json that failed to load is kept as it is.
         var created = new AppConfig { HomeCoinDefaultsInitialized = false };
         created.Normalize();
-        created.Save();
+        if (!File.Exists(ConfigPath)) created.Save();
         return created;
     }
 

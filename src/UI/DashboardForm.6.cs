@@ -305,7 +305,7 @@ namespace GenshinImpactMonitor.UI
                         // The clip and interpolation mode are restored before the ring is drawn,
                         // so the ring is not cut by the ellipse clip and later drawing keeps the
                         // old settings.
-                        var oldTttClip = g.Clip;
+                        using var oldTttClip = g.Clip;
                         g.SetClip(path);
                         g.DrawImage(tttTargetIcon, avatarRect);
                         g.Clip = oldTttClip;

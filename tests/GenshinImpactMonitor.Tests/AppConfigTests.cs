@@ -22,6 +22,12 @@ public class AppConfigTests
             var loaded = AppConfig.Load();
             Assert.Equal("ltoken_v2=secret-token; ltuid_v2=1234", loaded.Cookie);
             Assert.Equal("os_euro", loaded.GetActiveRole().Region);
+
+            // A file cut short fails to load; the defaults come back but are not saved over it.
+            File.WriteAllText(ConfigPath, text.Substring(0, text.Length / 2));
+            var cut = File.ReadAllText(ConfigPath);
+            Assert.Equal("", AppConfig.Load().Uid);
+            Assert.Equal(cut, File.ReadAllText(ConfigPath));
         }
         finally
         {
