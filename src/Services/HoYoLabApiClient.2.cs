@@ -42,8 +42,7 @@ public sealed partial class HoYoLabApiClient : IDisposable
             var content = await SendWithRetryAsync(() => CreateAuthorizedGetRequest(url, cleanCookie, "2.90.1"), 1);
             using var doc = JsonDocument.Parse(content);
             if (ReadRetcode(doc.RootElement) != 0) return new List<EnvisagedEchoInfo>();
-            var data = doc.RootElement;
-            if (!data.TryGetProperty("data", out var payload) || payload.ValueKind != JsonValueKind.Object)
+            if (!doc.RootElement.TryGetProperty("data", out var payload) || payload.ValueKind != JsonValueKind.Object)
                 return new List<EnvisagedEchoInfo>();
             if (!payload.TryGetProperty("list", out var list) || list.ValueKind != JsonValueKind.Array)
                 return new List<EnvisagedEchoInfo>();
