@@ -90,7 +90,7 @@ public sealed partial class DashboardForm : Form
         // Shows at most three monster rows. With more than three, the last visible row carries the
         // overflow.
         int monstersToShow = Math.Min(3, monsters.Count);
-        int actOverflowIndex = monstersToShow - 1;
+        int overflowIndex = monstersToShow - 1;
         for(int i = 0; i < monstersToShow; i++)
         {
           AbyssMonsterInfo monster = monsters[i];
@@ -98,17 +98,17 @@ public sealed partial class DashboardForm : Form
           string monsterTooltip = monster.Level > 0 ? $"{monster.Name} ({L.CharacterLevelShort(monster.Level)})" : monster.Name;
           // With five monsters, the third row reads "Name (+2)". Its tooltip lists monsters three
           // to five, and its level text is left blank.
-          string monsterName = monsters.Count > 3 && i == actOverflowIndex ?
+          string monsterName = monsters.Count > 3 && i == overflowIndex ?
             $"{monster.Name} (+{monsters.Count - monstersToShow})" :
             monster.Name;
-          if (monsters.Count > 3 && i == actOverflowIndex)
+          if (monsters.Count > 3 && i == overflowIndex)
           {
             monsterTooltip = string.Join(", ", monsters
-              .Skip(actOverflowIndex)
+              .Skip(overflowIndex)
               .Select(x => x.Level > 0 ? $"{x.Name} ({L.CharacterLevelShort(x.Level)})" : x.Name));
           }
           RegisterAbyssTooltip(monsterRow, monsterTooltip);
-          string monsterLevel = monster.Level > 0 && !(monsters.Count > 3 && i == actOverflowIndex) ?
+          string monsterLevel = monster.Level > 0 && !(monsters.Count > 3 && i == overflowIndex) ?
             L.CharacterLevelShort(monster.Level) :
             "";
           DrawActItemRow(g, monsterRow, monster.IconUrl, monsterName, monsterLevel, Theme.TextPrimary, Theme.TextSecondary);

@@ -321,17 +321,17 @@ public sealed partial class DashboardForm : Form
                     g.DrawPath(chipPen, cp);
                 }
 
-                var iconRecord = new Rectangle(rx + 2, ry + 2, 22, 22);
+                var rewardIconRect = new Rectangle(rx + 2, ry + 2, 22, 22);
                 var rewardIcon = !string.IsNullOrWhiteSpace(r.IconUrl) ? AvatarCacheService.GetOrRequest(r.IconUrl!, _safeInvalidateCallback, false) : null;
                 if (rewardIcon is not null)
-                    g.DrawImage(rewardIcon, iconRecord);
+                    g.DrawImage(rewardIcon, rewardIconRect);
                 else
-                    g.DrawString("◈", rewardFont, giftBrush, iconRecord, _sfCenter);
+                    g.DrawString("◈", rewardFont, giftBrush, rewardIconRect, _sfCenter);
 
                 if (!string.IsNullOrEmpty(countStr))
                 {
                     g.DrawString(countStr, rewardFont, textBrush,
-                        new RectangleF(iconRecord.Right + 2, ry, countW, iconHost), _sfNearCenterEllipsis);
+                        new RectangleF(rewardIconRect.Right + 2, ry, countW, iconHost), _sfNearCenterEllipsis);
                 }
 
                 if (!string.IsNullOrWhiteSpace(r.Name))
