@@ -281,7 +281,7 @@ namespace GenshinImpactMonitor.UI
                 (battlesVal, L.AbyssWinsBattles, Theme.TextPrimary, (Action<Graphics, Rectangle>?)null)
             });
             contentY += 54;
-            DrawSectionHeader(g, L.AbyssSectionFloors, contentY, (string?)$"★ {cycle.TotalStars} / 36");
+            DrawSectionHeader(g, L.AbyssSectionFloors, contentY, $"★ {cycle.TotalStars} / 36");
             contentY += 18;
             var floorSlots = floors.Select(fl =>
             {
@@ -348,9 +348,9 @@ namespace GenshinImpactMonitor.UI
                 (L.AbyssRecordElementalSkills, cycle.NormalSkillRank),
                 (L.AbyssRecordElementalBursts, cycle.EnergySkillRank)
             };
-            DrawBattleRecordsList(g, battleRecordsRect, recordsArr, (Func<int, string>)(_ => null!));
+            DrawBattleRecordsList(g, battleRecordsRect, recordsArr, _ => null);
             contentY += 164;
-            DrawSectionHeader(g, L.AbyssSectionChronicle, contentY, hasRunsThisPeriod ? (string?)displayMaxFloor : null);
+            DrawSectionHeader(g, L.AbyssSectionChronicle, contentY, hasRunsThisPeriod ? displayMaxFloor : null);
             contentY += 18;
 
             Font abyssChronFont = GetCachedFont(8.2f, FontStyle.Bold);
