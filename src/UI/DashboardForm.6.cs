@@ -236,15 +236,15 @@ namespace GenshinImpactMonitor.UI
                     int visibleItems = Math.Min(2, archonQuests.Count);
                     for (int i = 0; i < visibleItems; i++)
                     {
-                        var question = archonQuests[i];
+                        var quest = archonQuests[i];
                         int qy = yOffset + 32 + i * 21;
                         // Falls back to the title alone or the number alone when the other is
                         // blank, otherwise "number: title".
-                        var questText = string.IsNullOrWhiteSpace(question.ChapterNum)
-                            ? question.ChapterTitle
-                            : string.IsNullOrWhiteSpace(question.ChapterTitle)
-                                ? question.ChapterNum
-                                : $"{question.ChapterNum}: {question.ChapterTitle}";
+                        var questText = string.IsNullOrWhiteSpace(quest.ChapterNum)
+                            ? quest.ChapterTitle
+                            : string.IsNullOrWhiteSpace(quest.ChapterTitle)
+                                ? quest.ChapterNum
+                                : $"{quest.ChapterNum}: {quest.ChapterTitle}";
 
                         if (archonQuests.Count == 1)
                         {
@@ -253,9 +253,9 @@ namespace GenshinImpactMonitor.UI
                         }
                         else
                         {
-                            var questBadge = question.IsOpen ? L.ArchonQuestInProgress : L.ArchonQuestNotOpen;
+                            var questBadge = quest.IsOpen ? L.ArchonQuestInProgress : L.ArchonQuestNotOpen;
                             int badgeWidth = (int)Math.Ceiling(g.MeasureString(questBadge, archonStateFont).Width) + 6;
-                            using var brushItemState = new SolidBrush(question.IsOpen ? Theme.AccentCyan : Theme.AccentAmber);
+                            using var brushItemState = new SolidBrush(quest.IsOpen ? Theme.AccentCyan : Theme.AccentAmber);
                             // The title gives up the measured badge width so the two do not
                             // overlap, but it keeps at least 40 pixels.
                             var titleBounds = new RectangleF(66, qy, Math.Max(40, Width - 96 - badgeWidth), 18);
