@@ -154,7 +154,7 @@ public sealed partial class DashboardForm
         // Example: 7 avatars gives 2 rows, so 8 + 2*50 = 108. With no avatars, a fixed 54px card
         // holds the empty message.
         int innerAvatarRows = avatarsCount == 0 ? 1 : (int)Math.Ceiling(avatarsCount / 6.0);
-        int strHeight = avatarsCount == 0 ? 54 : 8 + innerAvatarRows * 50;
+        int castCardHeight = avatarsCount == 0 ? 54 : 8 + innerAvatarRows * 50;
 
         int echoesCount = envisagedEchoes.Count;
         int echoRows = echoesCount == 0 ? 0 : (int)Math.Ceiling(echoesCount / 6.0);
@@ -165,7 +165,7 @@ public sealed partial class DashboardForm
         int totalHeight = 0;
         totalHeight += 119; // overview header + metric rows
         totalHeight += 70;  // acts strip
-        totalHeight += 18 + strHeight + 8; // principal cast header + card
+        totalHeight += 18 + castCardHeight + 8; // principal cast header + card
         totalHeight += 152; // battle records
         if (echoesCount > 0) totalHeight += 18 + echoHeight + 8;
         if (rounds.Count > 0)
@@ -256,18 +256,18 @@ public sealed partial class DashboardForm
         DrawSectionHeader(g, L.TheaterSectionPrincipalCast, curY, rosterCountLabel);
         curY += 18;
 
-        var strRect = new Rectangle(16, curY, Width - 32, strHeight);
-        DrawCard(g, strRect);
+        var castRect = new Rectangle(16, curY, Width - 32, castCardHeight);
+        DrawCard(g, castRect);
 
         if (avatarCount == 0)
         {
             using var emptyBrush = new SolidBrush(Theme.TextMuted);
-            g.DrawString(L.TheaterNoRecords, GetCachedFont(8.5f), emptyBrush, strRect, _sfCenter);
+            g.DrawString(L.TheaterNoRecords, GetCachedFont(8.5f), emptyBrush, castRect, _sfCenter);
         }
         else
         {
             // Six columns, with 8px padding on each side of the card.
-            int avatarW = (strRect.Width - 16) / 6;
+            int avatarW = (castRect.Width - 16) / 6;
             var oldInterp = g.InterpolationMode;
             g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
             var roleFont = GetCachedFont(6.9f, FontStyle.Bold);
@@ -276,8 +276,8 @@ public sealed partial class DashboardForm
                 var avatar = backups[i];
                 int row = i / 6;
                 int col = i % 6;
-                int x = strRect.X + 8 + col * avatarW;
-                int rowY = strRect.Y + 5 + row * 50;
+                int x = castRect.X + 8 + col * avatarW;
+                int rowY = castRect.Y + 5 + row * 50;
                 int avatarX = x + (avatarW - 31) / 2;
 
                 var avatarIconRect = new Rectangle(avatarX, rowY, 31, 31);
@@ -297,13 +297,13 @@ public sealed partial class DashboardForm
                     3 => Theme.AccentCyan,
                     _ => Theme.TextSecondary,
                 };
-                using var certBrush = new SolidBrush(levelColor);
-                var certRect = new RectangleF(x, rowY + 32, avatarW, 14);
-                g.DrawString(levelStr, roleFont, certBrush, certRect, _sfCenterEllipsis);
+                using var levelBrush = new SolidBrush(levelColor);
+                var levelRect = new RectangleF(x, rowY + 32, avatarW, 14);
+                g.DrawString(levelStr, roleFont, levelBrush, levelRect, _sfCenterEllipsis);
             }
             g.InterpolationMode = oldInterp;
         }
-        curY += strHeight + 8;
+        curY += castCardHeight + 8;
 
         // Battle records
         DrawSectionHeader(g, L.TheaterSectionRecords, curY);
@@ -398,8 +398,8 @@ public sealed partial class DashboardForm
 
     private int DrawEnvisagedEchoesSection(Graphics g, List<EnvisagedEchoInfo> echoes, int curY)
     {
-        int unlocked = echoes.Count(e => e.IsCompleted);
-        DrawSectionHeader(g, L.TheaterSectionEnvisagedEchoes, curY, $"{unlocked} / {echoes.Count}");
+        int completedCount = echoes.Count(e => e.IsCompleted);
+        DrawSectionHeader(g, L.TheaterSectionEnvisagedEchoes, curY, $"{completedCount} / {echoes.Count}");
         curY += 18;
 
         // This must equal echoHeight in DrawTheaterTab.
@@ -412,9 +412,9 @@ public sealed partial class DashboardForm
         var oldInterp = g.InterpolationMode;
         g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
         var echoStatusFont = GetCachedFont(6.8f, FontStyle.Bold);
-        using var locBrush = new SolidBrush(Theme.IsDark ? Color.FromArgb(105, 16, 19, 26) : Color.FromArgb(115, Theme.BgMain));
-        using var unlockedPen = new Pen(Theme.AccentGold, 1.5f);
-        using var lockedPen = new Pen(Theme.AccentCyan, 1.15f);
+        using var dimBrush = new SolidBrush(Theme.IsDark ? Color.FromArgb(105, 16, 19, 26) : Color.FromArgb(115, Theme.BgMain));
+        using var completedPen = new Pen(Theme.AccentGold, 1.5f);
+        using var unlockedPen = new Pen(Theme.AccentCyan, 1.15f);
 
         for (int i = 0; i < echoes.Count; i++)
         {
@@ -432,14 +432,14 @@ public sealed partial class DashboardForm
             // a cyan ring.
             if (echo.IsCompleted)
             {
-                g.DrawEllipse(unlockedPen, avatarIconRect);
+                g.DrawEllipse(completedPen, avatarIconRect);
             }
             else
             {
-                g.FillEllipse(locBrush, avatarIconRect);
+                g.FillEllipse(dimBrush, avatarIconRect);
                 if (echo.IsUnlocked)
                 {
-                    g.DrawEllipse(lockedPen, avatarIconRect);
+                    g.DrawEllipse(unlockedPen, avatarIconRect);
                 }
             }
 
