@@ -155,7 +155,7 @@ public sealed partial class DashboardForm : Form
                 var rowRect = new Rectangle(card.X + 10, y, card.Width - 20, 17);
                 string cacheTip = string.IsNullOrWhiteSpace(cache.Desc) ? cache.Name : $"{cache.Name}: {cache.Desc}";
                 if (caches.Count > 3 && i == cacheVisible - 1)
-                    cacheTip = string.Join("\n", caches.Skip(cacheVisible - 1).Select(card2 => string.IsNullOrWhiteSpace(card2.Desc) ? card2.Name : $"{card2.Name}: {card2.Desc}"));
+                    cacheTip = string.Join("\n", caches.Skip(cacheVisible - 1).Select(choice => string.IsNullOrWhiteSpace(choice.Desc) ? choice.Name : $"{choice.Name}: {choice.Desc}"));
                 RegisterTheaterTooltip(rowRect, cacheTip);
                 string cacheName = caches.Count > 3 && i == cacheVisible - 1
                     ? $"{cache.Name} (+{caches.Count - cacheVisible})"
