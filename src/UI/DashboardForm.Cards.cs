@@ -204,7 +204,7 @@ public sealed partial class DashboardForm
             g.DrawLine(pen, card.X + 10, teamLineY - 2, card.Right - 10, teamLineY - 2);
         // Restored at the end of the method so later drawing keeps the caller's interpolation
         // mode.
-        var oldEditorMode = g.InterpolationMode;
+        var oldInterpolationMode = g.InterpolationMode;
         g.InterpolationMode = InterpolationMode.HighQualityBicubic;
         var bossIconBounds = new Rectangle(card.X + 10, teamLineY + 4, 36, 36);
         DrawEnemyMiniIcon(g, bossIconBounds, boss.Monster?.IconUrl ?? "");
@@ -257,7 +257,7 @@ public sealed partial class DashboardForm
             const int statIconTextGap = 4;
             const int statRightPad = 2;
             var statLabelFont = GetCachedFont(7.1f, FontStyle.Bold);
-            using var statTextPrimary = new SolidBrush(Theme.TextSecondary);
+            using var statTextSecondary = new SolidBrush(Theme.TextSecondary);
             using var statHighlight = new SolidBrush(Theme.AccentCyan);
             for (int i = 0; i < Math.Min(2, bestAvatars.Count); i++)
             {
@@ -275,10 +275,10 @@ public sealed partial class DashboardForm
                     teamLineY,
                     statSlotWidth - statIconSize - statIconTextGap - statRightPad,
                     statRowHeight);
-                g.DrawString(label, statLabelFont, stat.Type == 2 ? statHighlight : statTextPrimary, rect, _sfNearCenterEllipsis);
+                g.DrawString(label, statLabelFont, stat.Type == 2 ? statHighlight : statTextSecondary, rect, _sfNearCenterEllipsis);
             }
         }
-        g.InterpolationMode = oldEditorMode;
+        g.InterpolationMode = oldInterpolationMode;
     }
 
     /// <summary>
