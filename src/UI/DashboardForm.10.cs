@@ -35,15 +35,15 @@ public sealed partial class DashboardForm : Form
     }
 
     /// <summary>
-    /// Tab indexes for SwitchTab, equal to the Index of their entries in TabDefinitions: Roles is
-    /// the Spiral Abyss tab, Theater the Imaginarium Theater tab and Hard the Stygian Onslaught
+    /// Tab indexes for SwitchTab, equal to the Index of their entries in TabDefinitions: Abyss is
+    /// the Spiral Abyss tab, Theater the Imaginarium Theater tab and Onslaught the Stygian Onslaught
     /// tab.
     /// </summary>
     static class DashboardTabPage
     {
-        public const int Roles = 2;
+        public const int Abyss = 2;
         public const int Theater = 3;
-        public const int Hard = 4;
+        public const int Onslaught = 4;
     }
 
     /// <summary>

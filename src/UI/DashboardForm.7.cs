@@ -266,7 +266,7 @@ public sealed partial class DashboardForm : Form
         // caller the click was consumed.
         if (_statsAbyssCellRect != Rectangle.Empty && _statsAbyssCellRect.Contains(pt))
         {
-            SwitchTab(DashboardTabPage.Roles);
+            SwitchTab(DashboardTabPage.Abyss);
             return true;
         }
         if (_statsTheaterCellRect != Rectangle.Empty && _statsTheaterCellRect.Contains(pt))
@@ -276,7 +276,7 @@ public sealed partial class DashboardForm : Form
         }
         if (_statsOnslaughtCellRect != Rectangle.Empty && _statsOnslaughtCellRect.Contains(pt))
         {
-            SwitchTab(DashboardTabPage.Hard);
+            SwitchTab(DashboardTabPage.Onslaught);
             return true;
         }
         return false;
