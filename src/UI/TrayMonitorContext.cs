@@ -647,7 +647,8 @@ namespace GenshinImpactMonitor.UI
             SetTrayBadge("?", Color.FromArgb(70, 130, 180));
 
             // Polling never drops below 3 minutes. A setting of 1 gives 180000 ms, and 10 gives
-            // 600000 ms. The same formula appears at 593, 1483 and 2390.
+            // 600000 ms. The same formula is used again on resume, after a successful fetch and
+            // after saving settings.
             _apiTimer = new System.Windows.Forms.Timer { Interval = Math.Max(3, _config.PollIntervalMinutes) * 60000 };
             _apiTimer.Tick += async (_, _) =>
             {
@@ -1558,7 +1559,7 @@ namespace GenshinImpactMonitor.UI
                 var shouldFetchRoleInfo = forceRefresh || !hasCachedRoleInfo || (DateTime.UtcNow - fetchedAtUtc).TotalMinutes >= 30;
 
                 // All six requests start before any await, so they run concurrently. These five
-                // are either all started or all null, which the check at 1380 relies on.
+                // are either all started or all null, which the null check below relies on.
                 var statsTask = shouldFetchRoleInfo
                     ? _apiClient.GetAccountStatsAsync(cookieSnapshot, activeRole)
                     : null;
@@ -1662,7 +1663,7 @@ namespace GenshinImpactMonitor.UI
 
                 // A failure with a Retcode shows a red "!" as an API error. A failure without one
                 // shows a grey "?" as a connection error and shortens polling to 60 s. The normal
-                // interval comes back only at 1483, after a success.
+                // interval comes back only after a success.
                 if (!result.IsSuccess || result.Status == null)
                 {
                     if (_config.Uid.Trim() == targetUid)
