@@ -104,7 +104,7 @@ namespace GenshinImpactMonitor.UI
             // layout and paint pass, including the combo chrome refresh, is never seen half-drawn.
             Opacity = 0;
 
-            BufferedPanel contentArea = new()
+            BufferedPanel sidebar = new()
             {
                 Left = 0,
                 Top = 0,
@@ -124,7 +124,7 @@ namespace GenshinImpactMonitor.UI
             _navTray.Click += (_, _) => SwitchTab(2);
             _navAbout.Click += (_, _) => SwitchTab(3);
 
-            contentArea.Controls.AddRange([_navGeneral, _navNotifications, _navTray, _navAbout]);
+            sidebar.Controls.AddRange([_navGeneral, _navNotifications, _navTray, _navAbout]);
 
             // Pages start 8 px right of the 186 px sidebar; 194 + 554 = 748 leaves a 12 px margin
             // in the 760 px client area.
@@ -180,7 +180,7 @@ namespace GenshinImpactMonitor.UI
             // AcceptButton.
             _btnSave.Click += (_, _) => SaveConfig(current);
 
-            Controls.AddRange([contentArea, _pageGeneral, _pageNotifications, _pageTray, _pageAbout, _btnSave, _btnCancel]);
+            Controls.AddRange([sidebar, _pageGeneral, _pageNotifications, _pageTray, _pageAbout, _btnSave, _btnCancel]);
             AcceptButton = _btnSave;
             CancelButton = _btnCancel;
 
