@@ -957,13 +957,13 @@ namespace GenshinImpactMonitor.UI
             // Any value other than "Refresh" selects Toggle.
             _trayClickCombo.SelectedIndex = current.TrayLeftClickAction == "Refresh" ? 1 : 0;
 
-            int inner2 = inner - 8;
+            int checkBoxWidth = inner - 8;
             _trayTooltipDetailsBox = new ThemedCheckBox
             {
                 Text = L.TrayDetailedTooltip,
                 Left = 8,
                 Top = 86,
-                Width = inner2,
+                Width = checkBoxWidth,
                 Height = 24,
                 Checked = current.TrayShowTooltipDetails
             };
@@ -973,7 +973,7 @@ namespace GenshinImpactMonitor.UI
                 Text = L.WindowHideOnDeactivate,
                 Left = 8,
                 Top = 118,
-                Width = inner2,
+                Width = checkBoxWidth,
                 Height = 24,
                 Checked = current.HideDashboardOnDeactivate
             };
@@ -985,7 +985,7 @@ namespace GenshinImpactMonitor.UI
                 Text = L.WindowTopMost,
                 Left = 8,
                 Top = 150,
-                Width = inner2,
+                Width = checkBoxWidth,
                 Height = 24,
                 Checked = !current.HideDashboardOnDeactivate && current.TopMostDashboard,
                 Enabled = !current.HideDashboardOnDeactivate
@@ -1015,7 +1015,7 @@ namespace GenshinImpactMonitor.UI
                 Text = L.AutoStartWindows,
                 Left = 8,
                 Top = 182,
-                Width = inner2,
+                Width = checkBoxWidth,
                 Height = 24,
                 Checked = _initialAutoStart
             };
