@@ -448,11 +448,9 @@ namespace GenshinImpactMonitor.UI
 
             // Tries to clear all profile data first and falls back to the parameterless overload
             // if that throws.
-            const CoreWebView2BrowsingDataKinds profileKinds = CoreWebView2BrowsingDataKinds.AllProfile;
-
             try
             {
-                await coreWebView.Profile.ClearBrowsingDataAsync(profileKinds);
+                await coreWebView.Profile.ClearBrowsingDataAsync(CoreWebView2BrowsingDataKinds.AllProfile);
             }
             catch
             {

@@ -742,10 +742,9 @@ namespace GenshinImpactMonitor.UI
                 Top = 16,
                 ForeColor = Theme.TextSecondary
             };
-            int lblResinUnitWidth = _lblResinUnit.PreferredWidth;
             // Room for the resin checkbox is the inner width minus the 8 px margin, the 56 px
             // number box, the unit label and 14 px of gaps, but never less than 140 px.
-            int notifyResinWidth = Math.Max(140, inner - 8 - 56 - lblResinUnitWidth - 14);
+            int notifyResinWidth = Math.Max(140, inner - 8 - 56 - _lblResinUnit.PreferredWidth - 14);
             _notifyResinBox = new ThemedCheckBox
             {
                 Text = L.SettingsNotifyResin,
