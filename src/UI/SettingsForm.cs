@@ -104,7 +104,7 @@ namespace GenshinImpactMonitor.UI
             // layout and paint pass, including the combo chrome refresh, is never seen half-drawn.
             Opacity = 0;
 
-            BufferedPanel contentArea = new()
+            BufferedPanel sidebar = new()
             {
                 Left = 0,
                 Top = 0,
@@ -124,7 +124,7 @@ namespace GenshinImpactMonitor.UI
             _navTray.Click += (_, _) => SwitchTab(2);
             _navAbout.Click += (_, _) => SwitchTab(3);
 
-            contentArea.Controls.AddRange([_navGeneral, _navNotifications, _navTray, _navAbout]);
+            sidebar.Controls.AddRange([_navGeneral, _navNotifications, _navTray, _navAbout]);
 
             // Pages start 8 px right of the 186 px sidebar; 194 + 554 = 748 leaves a 12 px margin
             // in the 760 px client area.
@@ -180,7 +180,7 @@ namespace GenshinImpactMonitor.UI
             // AcceptButton.
             _btnSave.Click += (_, _) => SaveConfig(current);
 
-            Controls.AddRange([contentArea, _pageGeneral, _pageNotifications, _pageTray, _pageAbout, _btnSave, _btnCancel]);
+            Controls.AddRange([sidebar, _pageGeneral, _pageNotifications, _pageTray, _pageAbout, _btnSave, _btnCancel]);
             AcceptButton = _btnSave;
             CancelButton = _btnCancel;
 
@@ -742,10 +742,9 @@ namespace GenshinImpactMonitor.UI
                 Top = 16,
                 ForeColor = Theme.TextSecondary
             };
-            int lblResinUnitWidth = _lblResinUnit.PreferredWidth;
             // Room for the resin checkbox is the inner width minus the 8 px margin, the 56 px
             // number box, the unit label and 14 px of gaps, but never less than 140 px.
-            int notifyResinWidth = Math.Max(140, inner - 8 - 56 - lblResinUnitWidth - 14);
+            int notifyResinWidth = Math.Max(140, inner - 8 - 56 - _lblResinUnit.PreferredWidth - 14);
             _notifyResinBox = new ThemedCheckBox
             {
                 Text = L.SettingsNotifyResin,
@@ -957,13 +956,13 @@ namespace GenshinImpactMonitor.UI
             // Any value other than "Refresh" selects Toggle.
             _trayClickCombo.SelectedIndex = current.TrayLeftClickAction == "Refresh" ? 1 : 0;
 
-            int inner2 = inner - 8;
+            int checkBoxWidth = inner - 8;
             _trayTooltipDetailsBox = new ThemedCheckBox
             {
                 Text = L.TrayDetailedTooltip,
                 Left = 8,
                 Top = 86,
-                Width = inner2,
+                Width = checkBoxWidth,
                 Height = 24,
                 Checked = current.TrayShowTooltipDetails
             };
@@ -973,7 +972,7 @@ namespace GenshinImpactMonitor.UI
                 Text = L.WindowHideOnDeactivate,
                 Left = 8,
                 Top = 118,
-                Width = inner2,
+                Width = checkBoxWidth,
                 Height = 24,
                 Checked = current.HideDashboardOnDeactivate
             };
@@ -985,7 +984,7 @@ namespace GenshinImpactMonitor.UI
                 Text = L.WindowTopMost,
                 Left = 8,
                 Top = 150,
-                Width = inner2,
+                Width = checkBoxWidth,
                 Height = 24,
                 Checked = !current.HideDashboardOnDeactivate && current.TopMostDashboard,
                 Enabled = !current.HideDashboardOnDeactivate
@@ -1015,7 +1014,7 @@ namespace GenshinImpactMonitor.UI
                 Text = L.AutoStartWindows,
                 Left = 8,
                 Top = 182,
-                Width = inner2,
+                Width = checkBoxWidth,
                 Height = 24,
                 Checked = _initialAutoStart
             };
