@@ -264,14 +264,14 @@ public static class GameIconService
         var upperLeft = new PointF(cx - r * 0.88f, cy - r * 0.45f);
         var center = new PointF(cx, cy + r * 0.05f);
 
-        using var maroon = new SolidBrush(Color.FromArgb(135, 206, 255));
-        using var redBlue = new SolidBrush(blue);
+        using var lightBlue = new SolidBrush(Color.FromArgb(135, 206, 255));
+        using var baseBlue = new SolidBrush(blue);
         using var midBlue = new SolidBrush(Color.FromArgb(42, 118, 210));
         using var stroke = new Pen(gold, 1.1f);
         // All three faces meet at a center point just below the middle. The outline is drawn after
         // the fills so it lies on top.
-        g.FillPolygon(maroon, new[] { top, upperRight, center, upperLeft });
-        g.FillPolygon(redBlue, new[] { upperLeft, center, bottom, lowerLeft });
+        g.FillPolygon(lightBlue, new[] { top, upperRight, center, upperLeft });
+        g.FillPolygon(baseBlue, new[] { upperLeft, center, bottom, lowerLeft });
         g.FillPolygon(midBlue, new[] { center, upperRight, lowerRight, bottom });
         g.DrawPolygon(stroke, new[] { top, upperRight, lowerRight, bottom, lowerLeft, upperLeft });
         g.DrawLine(stroke, upperLeft, center);
