@@ -496,18 +496,18 @@ public sealed partial class DashboardForm : Form
         switch (_activeTab)
         {
             case 0:
-                DrawOvervieTab(g, config, status, activeRole, panelY);
+                DrawOverviewTab(g, config, status, activeRole, panelY);
                 break;
             case 1:
                 DrawStatisticsTab(g, config, status, stats, activeRole, panelY);
                 break;
-            case 2:
+            case DashboardTabPage.Abyss:
                 DrawAbyssTab(g, config, status, abyssSummary, activeRole, panelY);
                 break;
-            case 3:
+            case DashboardTabPage.Theater:
                 DrawTheaterTab(g, config, status, theaterSummary, activeRole, panelY);
                 break;
-            case 4:
+            case DashboardTabPage.Onslaught:
                 DrawOnslaughtTab(g, config, status, hardChallengeSummary, activeRole, panelY);
                 break;
             // Any tab index other than 0 to 4 is routed to the event calendar.

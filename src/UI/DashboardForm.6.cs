@@ -12,7 +12,7 @@ namespace GenshinImpactMonitor.UI
 {
     public sealed partial class DashboardForm : Form
     {
-        private void DrawOvervieTab(Graphics g, AppConfig config, DailyNoteStatus? status, GameRole activeRole, int yOffset)
+        private void DrawOverviewTab(Graphics g, AppConfig config, DailyNoteStatus? status, GameRole activeRole, int yOffset)
         {
             // With no status, the empty card is drawn and the footer shows the current local time,
             // not a fetch time. Everything below assumes status is not null.
