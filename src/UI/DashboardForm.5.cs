@@ -223,9 +223,9 @@ public sealed partial class DashboardForm : Form
         // that the wheel changed something.
         var handled = _activeTab switch
         {
-            2 => _abyssScroll.HandleWheel(e.Delta),
-            3 => _theaterScroll.HandleWheel(e.Delta),
-            4 => _onslaughtScroll.HandleWheel(e.Delta),
+            DashboardTabPage.Abyss => _abyssScroll.HandleWheel(e.Delta),
+            DashboardTabPage.Theater => _theaterScroll.HandleWheel(e.Delta),
+            DashboardTabPage.Onslaught => _onslaughtScroll.HandleWheel(e.Delta),
             5 => _eventCalendarScroll.HandleWheel(e.Delta),
             _ => false
         };
@@ -252,9 +252,9 @@ public sealed partial class DashboardForm : Form
         base.OnMouseMove(e);
 
         // 拖拽滚动条导致偏移变化时直接重绘，跳过悬浮判定
-        if ((_activeTab == 2 && _abyssScroll.HandleDragMove(e.Y)) ||
-            (_activeTab == 3 && _theaterScroll.HandleDragMove(e.Y)) ||
-            (_activeTab == 4 && _onslaughtScroll.HandleDragMove(e.Y)) ||
+        if ((_activeTab == DashboardTabPage.Abyss && _abyssScroll.HandleDragMove(e.Y)) ||
+            (_activeTab == DashboardTabPage.Theater && _theaterScroll.HandleDragMove(e.Y)) ||
+            (_activeTab == DashboardTabPage.Onslaught && _onslaughtScroll.HandleDragMove(e.Y)) ||
             (_activeTab == 5 && _eventCalendarScroll.HandleDragMove(e.Y)))
         {
             Invalidate();
@@ -350,7 +350,7 @@ public sealed partial class DashboardForm : Form
                 }
 
                 break;
-            case 2:
+            case DashboardTabPage.Abyss:
                 if (_abyssCurrentBtnRect.Contains(pt))
                 {
                     return HoverTarget.AbyssCurrentPeriod;
@@ -362,7 +362,7 @@ public sealed partial class DashboardForm : Form
                 }
 
                 break;
-            case 3:
+            case DashboardTabPage.Theater:
                 if (_theaterCurrentBtnRect.Contains(pt))
                 {
                     return HoverTarget.TheaterCurrentPeriod;
@@ -374,7 +374,7 @@ public sealed partial class DashboardForm : Form
                 }
 
                 break;
-            case 4:
+            case DashboardTabPage.Onslaught:
                 if (_onslaughtCurrentBtnRect.Contains(pt))
                 {
                     return HoverTarget.OnslaughtCurrentPeriod;
@@ -513,19 +513,19 @@ public sealed partial class DashboardForm : Form
         }
 
         // 深渊螺旋周期切换按钮 / 滚动条简便处理
-        if (_activeTab == 2 && HandleAbyssMouseDown(e.Location))
+        if (_activeTab == DashboardTabPage.Abyss && HandleAbyssMouseDown(e.Location))
         {
             return;
         }
 
         // 幻想真境剧诗周期切换按钮 / 滚动条简便处理
-        if (_activeTab == 3 && HandleTheaterMouseDown(e.Location))
+        if (_activeTab == DashboardTabPage.Theater && HandleTheaterMouseDown(e.Location))
         {
             return;
         }
 
         // 幽境危战周期切换按钮 / 滚动条简便处理
-        if (_activeTab == 4 && HandleOnslaughtMouseDown(e.Location))
+        if (_activeTab == DashboardTabPage.Onslaught && HandleOnslaughtMouseDown(e.Location))
         {
             return;
         }
@@ -563,7 +563,7 @@ public sealed partial class DashboardForm : Form
         _eventHoveredCardIndex = -1;
 
         // The viewport check keeps rows scrolled out of view from matching.
-        if (_activeTab == 2 && _abyssScroll.ViewportRect.Contains(pt))
+        if (_activeTab == DashboardTabPage.Abyss && _abyssScroll.ViewportRect.Contains(pt))
         {
             for (var i = 0; i < _abyssFloorSlotRects.Count; i++)
             {
@@ -575,7 +575,7 @@ public sealed partial class DashboardForm : Form
                 }
             }
         }
-        else if (_activeTab == 3 && _theaterScroll.ViewportRect.Contains(pt))
+        else if (_activeTab == DashboardTabPage.Theater && _theaterScroll.ViewportRect.Contains(pt))
         {
             for (var i = 0; i < _theaterActSlotRects.Count; i++)
             {
